@@ -1,0 +1,27 @@
+#!/usr/bin/env bash
+# Starts the SBO device stand-in on stubs/state (a copy of stubs/devices, made
+# once) and the program with its search pointed at the stand-in (unicast to
+# 127.0.0.1, written into the program's registry key first). Needs an X display.
+# Ctrl-C or closing the window stops both. Restart the stand-in alone (to
+# reboot the devices) with:  mono stubs/SboDeviceStub/bin/Debug/net48/SboDeviceStub.exe stubs/state
+set -e
+top=$(cd "$(dirname "$0")/.." && pwd)
+cd "$top"
+dotnet build -v q -nologo stubs/SboDeviceStub >/dev/null
+dotnet build -v q -nologo src >/dev/null
+[ -d stubs/state ] || cp -r stubs/devices stubs/state
+key="$HOME/.mono/registry/CurrentUser/software/zallevia/sbo-devicemanager"
+mkdir -p "$key"
+cat > "$key/values.xml" <<'XML'
+<values>
+<value name="SEARCHBROADCAST" type="string">0</value>
+<value name="SEARCHADDRESS" type="string">127.0.0.1</value>
+<value name="SEARCHTTL" type="string">1</value>
+</values>
+XML
+mono stubs/SboDeviceStub/bin/Debug/net48/SboDeviceStub.exe stubs/state &
+stub=$!
+trap 'kill $stub 2>/dev/null' EXIT
+sleep 1
+cd src/bin/Debug/net48
+MONO_IOMAP=all mono SBO-DeviceManager.exe
