@@ -605,9 +605,9 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				}
 				else
 				{
-                    // If the value does not exist, DeleteValue throws and the method returns
-                    // false.
-                    sk1.DeleteValue(KeyName);
+                    // The name is upper-cased as RegistryWrite stores it. If the value does
+                    // not exist, DeleteValue throws and the method returns false.
+                    sk1.DeleteValue(KeyName.ToUpper(CultureInfo.InvariantCulture));
                     return true;
 				}
 			}

@@ -10,15 +10,7 @@ cd "$top"
 dotnet build -v q -nologo stubs/SboDeviceStub >/dev/null
 dotnet build -v q -nologo src >/dev/null
 [ -d stubs/state ] || cp -r stubs/devices stubs/state
-key="$HOME/.mono/registry/CurrentUser/software/zallevia/sbo-devicemanager"
-mkdir -p "$key"
-cat > "$key/values.xml" <<'XML'
-<values>
-<value name="SEARCHBROADCAST" type="string">0</value>
-<value name="SEARCHADDRESS" type="string">127.0.0.1</value>
-<value name="SEARCHTTL" type="string">1</value>
-</values>
-XML
+stubs/search-here.sh
 mono stubs/SboDeviceStub/bin/Debug/net48/SboDeviceStub.exe stubs/state &
 stub=$!
 trap 'kill $stub 2>/dev/null' EXIT

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SboDeviceStub;
+using Xunit;
+using Zallevia.FCT.PlugInImplementation.SBOX_M.Base;
+using Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager;
+
+// The stand-in's ports and the plug-in's registry key are shared.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SboDeviceManager.Tests
+{
+    internal static class TestSupport
+    {
+        public static readonly String BinFolder = Path.GetDirectoryName(typeof(MainForm).Assembly.Location);
+
+        // No test searches with the default (broadcast) settings.
+        public static PlugInModule_StandAloneDeviceManager PointSearchAtThisMachine()
+        {
+            PlugInModule_StandAloneDeviceManager oPlugIn = new PlugInModule_StandAloneDeviceManager();
+            oPlugIn.RegistryWrite("SearchBroadcast", "0");
+            oPlugIn.RegistryWrite("SearchAddress", "127.0.0.1");
+            oPlugIn.RegistryWrite("SearchTTL", "1");
+            return oPlugIn;
+        }
+
+        public static T Field<T>(object oObject, String strName)
+        {
+            return (T)oObject.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
+        }
+
+        public static void SetField(object oObject, String strName, object oValue)
+        {
+            oObject.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oObject, oValue);
+        }
+
+        public static object Call(object oObject, String strName, params object[] oArgs)
+        {
+            return oObject.GetType().GetMethod(strName, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oObject, oArgs);
+        }
+
+        // A shown main window, searched once on Load as the program does.
+        public static MainForm OpenMainForm()
+        {
+            PointSearchAtThisMachine();
+            MainForm oForm = new MainForm();
+            oForm.Show();
+            Application.DoEvents();
+            return oForm;
+        }
+
+        // ------------------------------------------------------------
+        // Runs oJob on this thread and hands each modal form that it opens
+        // (progress windows aside) to the next answer, in order.
+        //
+        public static void AnswerModals(Action oJob, params Action<Form>[] oAnswers)
+        {
+            int iNext = 0;
+            List<String> oUnexpected = new List<String>();
+            HashSet<Form> oSeen = new HashSet<Form>();
+            using (Timer oTimer = new Timer())
+            {
+                oTimer.Interval = 100;
+                oTimer.Tick += (s, e) =>
+                {
+                    foreach (Form oForm in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!oForm.Modal || !oForm.Visible || oForm is ProgressWindow || !oSeen.Add(oForm))
+                            continue;
+                        if (iNext < oAnswers.Length)
+                        {
+                            oAnswers[iNext++](oForm);
+                        }
+                        else
+                        {
+                            oUnexpected.Add(oForm.GetType().Name + ": " + MessageText(oForm));
+                            oForm.DialogResult = DialogResult.Cancel;
+                        }
+                    }
+                };
+                oTimer.Start();
+                oJob();
+            }
+            Assert.Empty(oUnexpected);
+            Assert.Equal(oAnswers.Length, iNext);
+        }
+
+        // The text of a message box (Mono's MessageBoxForm keeps it in msgbox_text).
+        public static String MessageText(Form oForm)
+        {
+            FieldInfo oField = oForm.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            return oField == null ? oForm.Text : (String)oField.GetValue(oForm);
+        }
+
+        // An answer that checks a message box's text and closes it with eResult.
+        public static Action<Form> Message(String strExpectedPart, DialogResult eResult = DialogResult.OK, Action oThen = null)
+        {
+            return (oForm) =>
+            {
+                Assert.Contains(strExpectedPart, MessageText(oForm));
+                if (oThen != null) oThen();
+                oForm.DialogResult = eResult;
+            };
+        }
+    }
+
+    // ----------------------------------------------------------------------
+    // The device stand-in on a fresh copy of the sample devices
+    // ----------------------------------------------------------------------
+    public class StandIn : IDisposable
+    {
+        public readonly String StateFolder = Path.Combine(Path.GetTempPath(), "sbo-state-" + Guid.NewGuid().ToString("N"));
+        public readonly DeviceStub Stub;
+
+        public StandIn()
+        {
+            String strSamples = Path.Combine(TestSupport.BinFolder, "..", "..", "..", "..", "..", "stubs", "devices");
+            foreach (String strDevice in Directory.GetDirectories(strSamples))
+            {
+                String strTarget = Path.Combine(StateFolder, Path.GetFileName(strDevice));
+                Directory.CreateDirectory(strTarget);
+                File.Copy(Path.Combine(strDevice, "device.ini"), Path.Combine(strTarget, "device.ini"));
+            }
+            Stub = new DeviceStub(StateFolder);
+            Stub.Start();
+        }
+
+        public Device Device(String strName)
+        {
+            return Stub.Devices.Single(d => d.Name == strName);
+        }
+
+        // Power-cycles every device: each is in its boot state for a few seconds.
+        public void Reboot()
+        {
+            foreach (Device oDevice in Stub.Devices)
+            {
+                oDevice.PowerDown();
+                oDevice.PowerUp();
+            }
+        }
+
+        public void Dispose()
+        {
+            Stub.Stop();
+            Directory.Delete(StateFolder, true);
+        }
+    }
+}
