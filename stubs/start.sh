@@ -2,8 +2,8 @@
 # Starts the SBO device stand-in on stubs/state (a copy of stubs/devices, made
 # once) and the program with its search pointed at the stand-in (unicast to
 # 127.0.0.1, written into the program's registry key first). Needs an X display.
-# Ctrl-C or closing the window stops both. Restart the stand-in alone (to
-# reboot the devices) with:  mono stubs/SboDeviceStub/bin/Debug/net48/SboDeviceStub.exe stubs/state
+# Ctrl-C or closing the window stops both. README says how to restart the
+# stand-in alone (to reboot the devices).
 set -e
 top=$(cd "$(dirname "$0")/.." && pwd)
 cd "$top"

@@ -332,8 +332,8 @@ namespace SboDeviceStub
                 PutConfig1(config1, number("DataPort"), number("MessagePort"), number("SearchTTL"));
                 WriteBlock(Config0, config0);
                 WriteBlock(Config1, config1);
+                Restart(); // answers at the new address and ports from now on
                 Send(stream, "OK");
-                new Thread(Restart) { IsBackground = true }.Start();
             }
             else
             {

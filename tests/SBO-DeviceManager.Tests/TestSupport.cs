@@ -53,6 +53,18 @@ namespace SboDeviceManager.Tests
             return oForm;
         }
 
+        // Clicks a toolbar button of the main window as a user does.
+        public static void ClickToolBar(MainForm oForm, String strButton)
+        {
+            Call(oForm, "m_oToolBar_ButtonClick", Field<ToolBar>(oForm, "m_oToolBar"),
+                new ToolBarButtonClickEventArgs(Field<ToolBarButton>(oForm, strButton)));
+        }
+
+        public static ListViewItem Row(MainForm oForm, String strDeviceName)
+        {
+            return Field<ListView>(oForm, "m_oLstVNetworkList").Items.Cast<ListViewItem>().SingleOrDefault(i => i.Text == strDeviceName);
+        }
+
         // ------------------------------------------------------------
         // Runs oJob on this thread and hands each modal form that it opens
         // (progress windows aside) to the next answer, in order.
