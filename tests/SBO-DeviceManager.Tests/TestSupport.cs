@@ -66,38 +66,51 @@ namespace SboDeviceManager.Tests
         }
 
         // ------------------------------------------------------------
-        // Runs oJob on this thread and hands each modal form that it opens
-        // (progress windows aside) to the next answer, in order.
+        // Runs oJob on this thread and hands the topmost modal form that it
+        // opens (progress windows aside) to the next answer, each time another
+        // one comes on top.
         //
         public static void AnswerModals(Action oJob, params Action<Form>[] oAnswers)
         {
             int iNext = 0;
-            List<String> oUnexpected = new List<String>();
-            HashSet<Form> oSeen = new HashSet<Form>();
+            List<String> oFailures = new List<String>();
+            Form oLastAnswered = null;
             using (Timer oTimer = new Timer())
             {
                 oTimer.Interval = 100;
                 oTimer.Tick += (s, e) =>
                 {
-                    foreach (Form oForm in Application.OpenForms.Cast<Form>().ToList())
+                    Form oTop = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !(f is ProgressWindow));
+                    if (oTop == null || oTop == oLastAnswered)
+                        return;
+                    oLastAnswered = oTop;
+                    if (iNext < oAnswers.Length)
                     {
-                        if (!oForm.Modal || !oForm.Visible || oForm is ProgressWindow || !oSeen.Add(oForm))
-                            continue;
-                        if (iNext < oAnswers.Length)
+                        // Answered after the tick, so that a form which the answer opens gets ticks too.
+                        Action<Form> oAnswer = oAnswers[iNext++];
+                        oTop.BeginInvoke(new MethodInvoker(() =>
                         {
-                            oAnswers[iNext++](oForm);
-                        }
-                        else
-                        {
-                            oUnexpected.Add(oForm.GetType().Name + ": " + MessageText(oForm));
-                            oForm.DialogResult = DialogResult.Cancel;
-                        }
+                            try
+                            {
+                                oAnswer(oTop);
+                            }
+                            catch (Exception ex)
+                            {
+                                oFailures.Add(ex.Message);
+                                oTop.DialogResult = DialogResult.Cancel;
+                            }
+                        }));
+                    }
+                    else
+                    {
+                        oFailures.Add(oTop.GetType().Name + ": " + MessageText(oTop));
+                        oTop.DialogResult = DialogResult.Cancel;
                     }
                 };
                 oTimer.Start();
                 oJob();
             }
-            Assert.Empty(oUnexpected);
+            Assert.Empty(oFailures);
             Assert.Equal(oAnswers.Length, iNext);
         }
 
