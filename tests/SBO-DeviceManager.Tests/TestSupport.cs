@@ -28,14 +28,15 @@ namespace SboDeviceManager.Tests
             return oPlugIn;
         }
 
+        // A private field, declared by the object's class or a base class.
         public static T Field<T>(object oObject, String strName)
         {
-            return (T)oObject.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oObject);
-        }
-
-        public static void SetField(object oObject, String strName, object oValue)
-        {
-            oObject.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(oObject, oValue);
+            for (Type oType = oObject.GetType(); ; oType = oType.BaseType)
+            {
+                FieldInfo oField = oType.GetField(strName, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (oField != null)
+                    return (T)oField.GetValue(oObject);
+            }
         }
 
         public static object Call(object oObject, String strName, params object[] oArgs)
@@ -114,6 +115,18 @@ namespace SboDeviceManager.Tests
             Assert.Equal(oAnswers.Length, iNext);
         }
 
+        // An answer to a file dialog (Mono's form keeps its dialog in owner): picks strPath.
+        public static Action<Form> ChooseFile(String strPath)
+        {
+            return (oForm) =>
+            {
+                object oDialog = oForm.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oForm);
+                Assert.IsAssignableFrom<FileDialog>(oDialog);
+                Field<ComboBox>(oDialog, "fileNameComboBox").Text = strPath;
+                Field<Button>(oDialog, "openSaveButton").PerformClick();
+            };
+        }
+
         // The text of a message box (Mono's MessageBoxForm keeps it in msgbox_text).
         public static String MessageText(Form oForm)
         {
@@ -140,6 +153,7 @@ namespace SboDeviceManager.Tests
     {
         public readonly String StateFolder = Path.Combine(Path.GetTempPath(), "sbo-state-" + Guid.NewGuid().ToString("N"));
         public readonly DeviceStub Stub;
+        private readonly DateTime m_oStarted = DateTime.Now;
 
         public StandIn()
         {
@@ -159,14 +173,19 @@ namespace SboDeviceManager.Tests
             return Stub.Devices.Single(d => d.Name == strName);
         }
 
-        // Power-cycles every device: each is in its boot state for a few seconds.
-        public void Reboot()
+        // Power-cycles one device: it is in its boot state for a few seconds.
+        public void Reboot(String strName)
         {
-            foreach (Device oDevice in Stub.Devices)
-            {
-                oDevice.PowerDown();
-                oDevice.PowerUp();
-            }
+            Device(strName).PowerDown();
+            Device(strName).PowerUp();
+        }
+
+        // Waits until no device is in the boot state of its first power-up.
+        public void WaitUntilBooted()
+        {
+            TimeSpan oLeft = m_oStarted.AddMilliseconds(SboDeviceStub.Device.BootWindow_ms + 500) - DateTime.Now;
+            if (oLeft > TimeSpan.Zero)
+                System.Threading.Thread.Sleep(oLeft);
         }
 
         public void Dispose()
