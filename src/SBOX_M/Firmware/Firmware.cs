@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -182,13 +181,12 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Firmware
         public const int ConnectTimeout_ms = 20000;
 
         private long m_lUniqueID;
-        private IDevicePlugInModule_SBOX_M m_itfHost;
         private EShell m_oShell = new EShell();
 
+        // The host is the plug-in module of the caller; the connection needs none of it.
         public FirmwareList(long lUniqueID, IDevicePlugInModule_SBOX_M itfHost)
         {
             m_lUniqueID = lUniqueID;
-            m_itfHost = itfHost;
         }
 
         public EShell.eState State { get { return m_oShell.State; } }
