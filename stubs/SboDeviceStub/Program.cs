@@ -141,7 +141,7 @@ namespace SboDeviceStub
             return identity.TryGetValue(key, out value) ? value : "";
         }
 
-        public string BlockPath(string name)
+        private string BlockPath(string name)
         {
             return Path.Combine(folder, name + ".bin");
         }

@@ -119,13 +119,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Base
             {
                 return false;
             }
-            return ChangePassword(oNetworkProperties, oDlg.OldPassword, oDlg.NewPassword);
-        }
-
-        internal bool ChangePassword(IDevice_NetworkProperties oNetworkProperties, String strOld, String strNew)
-        {
             String strAnswer = ServiceRequest(oNetworkProperties.DeviceNetwork_Address, oNetworkProperties.DeviceNetwork_MessagePort,
-                "PASSWORD\nOld=" + strOld + "\nNew=" + strNew + "\n");
+                "PASSWORD\nOld=" + oDlg.OldPassword + "\nNew=" + oDlg.NewPassword + "\n");
             if (strAnswer == "DENIED")
             {
                 throw new SecurityException(oNetworkProperties.GetDisplayName() + ": password rejected");
@@ -147,12 +142,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Base
             {
                 return false;
             }
-            return ChangeNetworkSettings(strAddress, iMessagePort, oNetworkProperties);
-        }
-
-        internal bool ChangeNetworkSettings(String strAddress, int iMessagePort, IDevice_NetworkProperties oNewSettings)
-        {
-            return ServiceRequest(strAddress, iMessagePort, "NETWORK\n" + Device_NetworkProperties.ToMessage(oNewSettings)) == "OK";
+            return ServiceRequest(strAddress, iMessagePort, "NETWORK\n" + Device_NetworkProperties.ToMessage(oNetworkProperties)) == "OK";
         }
 
         // Sends one request to a device's message port and returns its answer line.
@@ -244,7 +234,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Base
         //      named flash block and disconnects, which restarts the device.
         //      Throws when the connection or the download fails.
         //
-        internal void FlashBlock_Download(long lUniqueID, String strBlockName, byte[] oData)
+        private void FlashBlock_Download(long lUniqueID, String strBlockName, byte[] oData)
         {
             FirmwareList oFirmwareList = Connect(lUniqueID);
             try
@@ -269,7 +259,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Base
         }
 
         // Reads a named flash block from the device in its boot state; throws on failure.
-        internal byte[] FlashBlock_Upload(long lUniqueID, String strBlockName)
+        private byte[] FlashBlock_Upload(long lUniqueID, String strBlockName)
         {
             FirmwareList oFirmwareList = Connect(lUniqueID);
             try

@@ -12,10 +12,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.Interfaces
         String DeviceUniqueID { get; set; }
         int ApplicationTypeID { get; set; }
         String ApplicationTypeName { get; set; }
-        String ApplicationVersion { get; set; }
         String HardwareVersion { get; set; }
         String NetworkName { get; set; }
-        bool DeviceInUse { get; set; }
         Version BootloaderVersion { get; set; }
         String DeviceNetwork_Address { get; set; }
         String DeviceNetwork_Mask { get; set; }
