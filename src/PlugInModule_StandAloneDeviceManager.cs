@@ -553,6 +553,10 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 					Trace.WriteLine(e.ToString());
 					return null;
 				}
+				finally
+				{
+					sk1.Close();
+				}
 			}
 		}
 
@@ -569,9 +573,11 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				// I have to use CreateSubKey 
 				// (create or open it if already exits), 
 				// 'cause OpenSubKey open a subKey as read-only
-				RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey);
-				// Save the value
-				sk1.SetValue(KeyName.ToUpper(CultureInfo.InvariantCulture), Value);
+				using (RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey))
+				{
+					// Save the value
+					sk1.SetValue(KeyName.ToUpper(CultureInfo.InvariantCulture), Value);
+				}
 				
 				// CreateSubKey has made the subkey if it was absent, so the first write also sets
 				// up the subkey.
@@ -596,19 +602,21 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				// I have to use CreateSubKey 
 				// 'cause OpenSubKey open a subKey as read-only
 				// (create or open it if already exits), 
-				RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey);
-				// CreateSubKey has already created the subkey if it was missing, so this call is
-				// not read-only.
-				if (sk1 == null)
+				using (RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey))
 				{
-					return true;
-				}
-				else
-				{
-                    // The name is upper-cased as RegistryWrite stores it. If the value does
-                    // not exist, DeleteValue throws and the method returns false.
-                    sk1.DeleteValue(KeyName.ToUpper(CultureInfo.InvariantCulture));
-                    return true;
+					// CreateSubKey has already created the subkey if it was missing, so this call is
+					// not read-only.
+					if (sk1 == null)
+					{
+						return true;
+					}
+					else
+					{
+						// The name is upper-cased as RegistryWrite stores it. If the value does
+						// not exist, DeleteValue throws and the method returns false.
+						sk1.DeleteValue(KeyName.ToUpper(CultureInfo.InvariantCulture));
+						return true;
+					}
 				}
 			}
 			catch (Exception e)
@@ -634,7 +642,11 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey);
 
 				// If the RegistryKey exists then I delete it
-				if (sk1 != null) rk.DeleteSubKeyTree(m_oRegistrySubKey);
+				if (sk1 != null)
+				{
+					sk1.Close();
+					rk.DeleteSubKeyTree(m_oRegistrySubKey);
+				}
 
 				return true;
 			}
@@ -654,12 +666,14 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 			try
 			{
 				RegistryKey rk = m_oRegistryBaseKey;
-				RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey);
-				// A missing subkey reports zero rather than failing.
-				if (sk1 != null)
-					return sk1.SubKeyCount;
-				else
-					return 0;
+				using (RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey))
+				{
+					// A missing subkey reports zero rather than failing.
+					if (sk1 != null)
+						return sk1.SubKeyCount;
+					else
+						return 0;
+				}
 			}
 			catch (Exception e)
 			{
@@ -677,12 +691,14 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 			try
 			{
 				RegistryKey rk = m_oRegistryBaseKey;
-				RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey);
-				// A missing subkey reports zero values. Errors are traced and also give zero.
-				if (sk1 != null)
-					return sk1.ValueCount;
-				else
-					return 0;
+				using (RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey))
+				{
+					// A missing subkey reports zero values. Errors are traced and also give zero.
+					if (sk1 != null)
+						return sk1.ValueCount;
+					else
+						return 0;
+				}
 			}
 			catch (Exception e)
 			{
