@@ -1277,14 +1277,16 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 sConfigIndication = sConfigIndication.Replace('\x7F', ' ');
                 sConfigIndication = sConfigIndication.Trim();
 
-                // The text at offset 4 must begin with this marker. When it does not, only a
-                // message is shown and parsing continues with the same data.
+                // The text at offset 4 must begin with this marker. When it does not, the device
+                // is released and nothing is parsed or written back.
                 if (sConfigIndication.IndexOf("RedBoot Config") != 0)
                 {
+                    oFirmwareList.DisconnectDevice();
                     System.Windows.Forms.MessageBox.Show(DeviceManager.Translate("Device_ChangeFirmware_Dlg.ConfigBlockError",
                         "Empfangene Daten sind nicht nicht korrekt\r\noder nicht kompatibel mit SBO-DeviceMananger\r\n\r\nVersuchen Sie es gegebenenfalls erneut."),
                         DeviceManager.Translate("DialogTitle.Error", "Fehler"),
                         System.Windows.Forms.MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
                 }
 
                 // ReadUInt32 is little-endian, and IPAddress(long) also takes its value with the
@@ -1350,7 +1352,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 }
                 // Bootloader version
 
-                if (oCfg0Block.Data.Length >= (1024+582+2+255+2+255+4*4))
+                if (oCfg0Block.Data.Length >= (1024+580+2+255+2+255+12+4*4))
                 {
                     // The bootloader version is four Int32 values starting at 1024 + 580 + 2 + 255
                     // + 2 + 255 + 12 = 2130, read as major, minor, build and revision.
@@ -1404,7 +1406,9 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             oNetworkPropertiesChangeForm.DisableAddressSetting = true;
             // Cancelling here leaves the device unchanged, because nothing has been downloaded
             // yet.
-            if (oNetworkPropertiesChangeForm.ShowDialog() != DialogResult.OK)
+            DialogResult eResult = oNetworkPropertiesChangeForm.ShowDialog();
+            oNetworkPropertiesChangeForm.Dispose();
+            if (eResult != DialogResult.OK)
             {
                 oFirmwareList.DisconnectDevice();
                 return false;
@@ -1476,7 +1480,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 
                 }
                 // bootloader version
-                if (oCfg0Block.Data.Length >= (1024 + 582 + 2 + 255 + 2 + 255 + 4 * 4))
+                if (oCfg0Block.Data.Length >= (1024 + 580 + 2 + 255 + 2 + 255 + 12 + 4 * 4))
                 {
                     int v1,v2,v3,v4;
                     v1 = oDevice.BootloaderVersion.Major;
@@ -1533,6 +1537,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // StartThread_DoWork runs Download on a worker thread while the progress window
             // blocks. The result is read only after it returns.
             oProgressWindow.StartThread_DoWork(new DelegateProgressWindowThread(oFirmwareItem.Download), System.Threading.ThreadPriority.Normal, "oFirmwareItem.Download");
+            oProgressWindow.Dispose();
 
             // Anything other than a boxed true, including null after an exception in the worker,
             // counts as failure.
@@ -1573,6 +1578,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // device.
             oProgress.ProcessData = lUniqueID;
             oProgress.StartThread_DoWork(new DelegateProgressWindowThread(oFirmwareList.ConnectDevice_Worker), ThreadPriority.Normal, "oFirmwareList.ConnectDevice_Worker");
+            oProgress.Dispose();
 
             // ProcessResult is an object, so the type check avoids an invalid cast when the worker
             // returns null or something that is not a bool.
@@ -1603,14 +1609,13 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 
             try
             {
-                // The manual is looked up in the current working directory, which need not be the
-                // executable's folder.
-                string path = System.Environment.CurrentDirectory;
+                // The manual is looked up in the program's folder, as the translation table is.
+                string path = m_oPlugInModule.FamilyPath;
                 // Only "DE" selects the German manual. Every other language gets the English one.
                 if (PlugInModule.Language == "DE")
-                    myProcess.StartInfo.FileName = path + @"\SBO-DeviceManager_DE.pdf";
+                    myProcess.StartInfo.FileName = path + "SBO-DeviceManager_DE.pdf";
                 else
-                    myProcess.StartInfo.FileName = path + @"\SBO-DeviceManager_EN.pdf";
+                    myProcess.StartInfo.FileName = path + "SBO-DeviceManager_EN.pdf";
                 // The "Open" verb hands the PDF to whichever application is registered for it. A
                 // missing file or handler is only traced.
                 myProcess.StartInfo.Verb = "Open";

@@ -71,6 +71,26 @@ namespace SboDeviceManager.Tests
         }
 
         [Fact]
+        public void NetworkWithoutSelection_ConfigBlockWithoutItsMarker_StopsBeforeTheDialog()
+        {
+            using (StandIn oStandIn = new StandIn())
+            using (MainForm oForm = OpenMainForm())
+            {
+                oStandIn.WaitUntilBooted();
+                SboDeviceStub.Device oDevice = oStandIn.Device("SBO-2");
+                byte[] oConfig0 = oDevice.ReadBlock(SboDeviceStub.Device.Config0);
+                System.Text.Encoding.ASCII.GetBytes("Other Config  ").CopyTo(oConfig0, 4);
+                oDevice.WriteBlock(SboDeviceStub.Device.Config0, oConfig0);
+                AnswerModals(() => ClickToolBar(oForm, "m_oBtnChangeNetwork"),
+                    Message(ChooseByBoot),
+                    Message(RequestReboot, DialogResult.OK, () => oStandIn.Reboot("SBO-2")),
+                    Message("The data received is not correct"),
+                    Message("The network settings could not be changed"));
+                Assert.Equal(oConfig0, oDevice.ReadBlock(SboDeviceStub.Device.Config0));
+            }
+        }
+
+        [Fact]
         public void NetworkWithoutSelection_WhenNoDeviceBoots_ShowsConnectionFailed()
         {
             using (StandIn oStandIn = new StandIn())

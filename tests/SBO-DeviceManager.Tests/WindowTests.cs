@@ -61,7 +61,7 @@ namespace SboDeviceManager.Tests
         }
 
         [Fact]
-        public void HelpTopics_OpensManualFromWorkingDirectory_OrTracesTheFailure()
+        public void HelpTopics_OpensManualFromTheProgramsFolder_OrTracesTheFailure()
         {
             String strOldDirectory = Environment.CurrentDirectory;
             StringWriter oTrace = new StringWriter();
