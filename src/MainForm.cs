@@ -920,7 +920,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         {
                             System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                             System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                            System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress((Int64)0);
+                            System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress(0);
                             if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
                                 oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
                             if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGatway) == false)
@@ -1005,7 +1005,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         bIsHostInTheSameNetwork = false;
                         System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                         System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                        System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress((Int64)0);
+                        System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress(0);
                         if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
                         {
                             oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
@@ -1400,7 +1400,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             
             // open dialog form
             Device_ChangeNetworkSettings_Dlg oNetworkPropertiesChangeForm = new Device_ChangeNetworkSettings_Dlg(
-                (IDevice_NetworkProperties)oDevice, PlugInModule.ActiveDeviceManager);
+                oDevice, PlugInModule.ActiveDeviceManager);
             // Address settings are locked in this dialog, presumably because
             // DeviceNetwork_AddressSettings is written back exactly as read.
             oNetworkPropertiesChangeForm.DisableAddressSetting = true;
@@ -1452,13 +1452,13 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         // one byte per character, with non-ASCII characters turned into '?'. The
                         // two counts therefore match.
                         oWriter.Write((Int16)oDevice.DeviceNetwork_HostName.Length);
-                        oWriter.Write((byte[])System.Text.Encoding.ASCII.GetBytes(oDevice.DeviceNetwork_HostName));
+                        oWriter.Write(System.Text.Encoding.ASCII.GetBytes(oDevice.DeviceNetwork_HostName));
                 }
                     else
                     {
                         oWriter.BaseStream.Position = 580;
                         oWriter.Write((Int16)0);
-                        oWriter.Write((byte[])System.Text.Encoding.ASCII.GetBytes(""));
+                        oWriter.Write(System.Text.Encoding.ASCII.GetBytes(""));
                     }
 
                 }
@@ -1469,13 +1469,13 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                     {
                     oWriter.BaseStream.Position = (580 + 2 + 255);
                         oWriter.Write((Int16)oDevice.DeviceNetwork_DomainName.Length);
-                        oWriter.Write((byte[])System.Text.Encoding.ASCII.GetBytes(oDevice.DeviceNetwork_DomainName));
+                        oWriter.Write(System.Text.Encoding.ASCII.GetBytes(oDevice.DeviceNetwork_DomainName));
                 }
                     else
                     {
                         oWriter.BaseStream.Position = (580 + 2 + 255);
                         oWriter.Write((Int16)0);
-                        oWriter.Write((byte[])System.Text.Encoding.ASCII.GetBytes(""));
+                        oWriter.Write(System.Text.Encoding.ASCII.GetBytes(""));
                     }
 
                 }
@@ -1519,12 +1519,12 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 oWriter = new BinaryWriter(oStream);
 
                 oWriter.BaseStream.Position = 0;
-                oWriter.Write((Int32)oDevice.DeviceNetwork_DataPort);
+                oWriter.Write(oDevice.DeviceNetwork_DataPort);
                 oWriter.BaseStream.Position = 4;
-                oWriter.Write((Int32)oDevice.DeviceNetwork_MessagePort);
+                oWriter.Write(oDevice.DeviceNetwork_MessagePort);
 
                 oWriter.BaseStream.Position = 292;
-                oWriter.Write((Int32)oDevice.DeviceNetwork_Search_TTL);
+                oWriter.Write(oDevice.DeviceNetwork_Search_TTL);
                 
                 oWriter.Close();
                 oStream.Close();
@@ -1646,15 +1646,15 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 
                     // The text for the clipboard is the unique ID, three line breaks, then type
                     // name, firmware version and hardware version, one per line.
-                    String sText = oNetworkProperties.DeviceUniqueID.ToString();
+                    String sText = oNetworkProperties.DeviceUniqueID;
                     sText += "\r\n";
                     sText += "\r\n";
                     sText += "\r\n";
-                    sText += oNetworkProperties.ApplicationTypeName.ToString();
+                    sText += oNetworkProperties.ApplicationTypeName;
                     sText += "\r\n";
-                    sText += oNetworkProperties.GetApplicationVersion().ToString();
+                    sText += oNetworkProperties.GetApplicationVersion();
                     sText += "\r\n";
-                    sText += oNetworkProperties.HardwareVersion.ToString();
+                    sText += oNetworkProperties.HardwareVersion;
                     // SetDataObject needs an STA thread, and Main provides one through STAThread.
                     Clipboard.SetDataObject(sText);
                 }
