@@ -920,7 +920,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         {
                             System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                             System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                            System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress(0);
+                            System.Net.IPAddress oDeviceIpGatway = System.Net.IPAddress.Any;
                             if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
                                 oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
                             if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGatway) == false)
@@ -1005,7 +1005,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         bIsHostInTheSameNetwork = false;
                         System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                         System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                        System.Net.IPAddress oDeviceIpGatway = new System.Net.IPAddress(0);
+                        System.Net.IPAddress oDeviceIpGatway = System.Net.IPAddress.Any;
                         if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
                         {
                             oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
@@ -1224,11 +1224,11 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // Both blocks are given the same RAM start address. It is a device-side staging
             // location, so the two must not be changed independently without knowing the download
             // protocol.
-            oCfg0Block.RAMStartAddress = 0xA1C00000;
+            oCfg0Block.RAMStartAddress = DeviceManager.RAMStartAddress;
 
             oCfg1Block.UseCurrentDevice_Data_ForCopy = true;
             oCfg1Block.CurrentDevice_Name = oCfg1Block.Name;
-            oCfg1Block.RAMStartAddress = 0xA1C00000;
+            oCfg1Block.RAMStartAddress = DeviceManager.RAMStartAddress;
 
             // read config 0 data from device
             if (false == oCfg0Block.ImportData_FromDevice(oFirmwareList, null))
