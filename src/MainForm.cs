@@ -1257,10 +1257,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // fill details to present
             if (oCfg0Block != null && oCfg0Block.Data != null && oCfg0Block.Data.Length >= 64)
             {
-                MemoryStream oStream = null;
-                BinaryReader oReader = null;
-                oStream = new MemoryStream(oCfg0Block.Data, 0, oCfg0Block.Data.Length);
-                oReader = new BinaryReader(oStream);
+                MemoryStream oStream = new MemoryStream(oCfg0Block.Data, 0, oCfg0Block.Data.Length);
+                BinaryReader oReader = new BinaryReader(oStream);
 
                 oReader.BaseStream.Position = 0x4;
                 // The marker is a 16-byte ASCII field from offset 4 to 19. NUL padding is removed,
@@ -1293,18 +1291,14 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 // first octet in the lowest byte, so the four bytes at offset 20 appear in dotted
                 // form in stored order.
                 oReader.BaseStream.Position = 20;
-                long lIP1 = oReader.ReadUInt32();
-                oDevice.DeviceNetwork_Address = new System.Net.IPAddress(lIP1).ToString();
+                oDevice.DeviceNetwork_Address = new System.Net.IPAddress(oReader.ReadUInt32()).ToString();
                 oReader.BaseStream.Position = 24;
-                long lIP2 = oReader.ReadUInt32();
-                oDevice.DeviceNetwork_Mask = new System.Net.IPAddress(lIP2).ToString();
+                oDevice.DeviceNetwork_Mask = new System.Net.IPAddress(oReader.ReadUInt32()).ToString();
                 oReader.BaseStream.Position = 52;
-                long lIP3 = oReader.ReadUInt32();
-                oDevice.DeviceNetwork_Gateway = new System.Net.IPAddress(lIP3).ToString();
+                oDevice.DeviceNetwork_Gateway = new System.Net.IPAddress(oReader.ReadUInt32()).ToString();
 
                 oReader.BaseStream.Position = 60;
-                int iSettings = oReader.ReadInt32();
-                oDevice.DeviceNetwork_AddressSettings = iSettings;
+                oDevice.DeviceNetwork_AddressSettings = oReader.ReadInt32();
 
                 // hostname
                 if (oCfg0Block.Data.Length >= 580 + 2 + 255)
@@ -1378,21 +1372,16 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // fill details to present
             if (oCfg1Block != null && oCfg1Block.Data != null && oCfg1Block.Data.Length >= 296)
             {
-                MemoryStream oStream = null;
-                BinaryReader oReader = null;
-                oStream = new MemoryStream(oCfg1Block.Data, 0, oCfg1Block.Data.Length);
-                oReader = new BinaryReader(oStream);
+                MemoryStream oStream = new MemoryStream(oCfg1Block.Data, 0, oCfg1Block.Data.Length);
+                BinaryReader oReader = new BinaryReader(oStream);
 
                 oReader.BaseStream.Position = 0;
-                int iPort = oReader.ReadInt32();
-                oDevice.DeviceNetwork_DataPort = iPort;
+                oDevice.DeviceNetwork_DataPort = oReader.ReadInt32();
                 oReader.BaseStream.Position = 4;
-                int iMessage = oReader.ReadInt32();
-                oDevice.DeviceNetwork_MessagePort = iMessage;
+                oDevice.DeviceNetwork_MessagePort = oReader.ReadInt32();
 
                 oReader.BaseStream.Position = 292;
-                int iValue = oReader.ReadInt32();
-                oDevice.DeviceNetwork_Search_TTL = iValue;
+                oDevice.DeviceNetwork_Search_TTL = oReader.ReadInt32();
 
                 oReader.Close();
                 oStream.Close();
@@ -1417,25 +1406,20 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // assign values
             if (oCfg0Block != null && oCfg0Block.Name.Equals("Zallevia Config 0") && oCfg0Block.Data != null && oCfg0Block.Data.Length >= 64)
             {
-                MemoryStream oStream = null;
-                BinaryWriter oWriter = null;
                 // A MemoryStream over the existing array is fixed in size. Writing past
                 // Data.Length throws instead of growing the block, and that is why each field is
                 // guarded by a length check.
-                oStream = new MemoryStream(oCfg0Block.Data, 0, oCfg0Block.Data.Length);
-                oWriter = new BinaryWriter(oStream);
+                MemoryStream oStream = new MemoryStream(oCfg0Block.Data, 0, oCfg0Block.Data.Length);
+                BinaryWriter oWriter = new BinaryWriter(oStream);
 
                 oWriter.BaseStream.Position = 20;
                 // IPAddress.Parse throws on an empty or malformed string, and nothing here catches
                 // it. The dialog must therefore leave valid dotted addresses in all three fields.
-                long lIP1 = Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Address));
-                oWriter.Write((uint)lIP1);
+                oWriter.Write((uint)Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Address)));
                 oWriter.BaseStream.Position = 24;
-                long lIP2 = Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Mask));
-                oWriter.Write((uint)lIP2);
+                oWriter.Write((uint)Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Mask)));
                 oWriter.BaseStream.Position = 52;
-                long lIP3 = Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Gateway));
-                oWriter.Write((uint)lIP3);
+                oWriter.Write((uint)Utils.IPV4AddressToLong(System.Net.IPAddress.Parse(oDevice.DeviceNetwork_Gateway)));
 
                 oWriter.BaseStream.Position = 60;
                 oWriter.Write(oDevice.DeviceNetwork_AddressSettings);
@@ -1482,11 +1466,10 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 // bootloader version
                 if (oCfg0Block.Data.Length >= (1024 + 580 + 2 + 255 + 2 + 255 + 12 + 4 * 4))
                 {
-                    int v1,v2,v3,v4;
-                    v1 = oDevice.BootloaderVersion.Major;
-                    v2 = oDevice.BootloaderVersion.Minor;
-                    v3 = oDevice.BootloaderVersion.Build;
-                    v4 = oDevice.BootloaderVersion.Revision;
+                    int v1 = oDevice.BootloaderVersion.Major;
+                    int v2 = oDevice.BootloaderVersion.Minor;
+                    int v3 = oDevice.BootloaderVersion.Build;
+                    int v4 = oDevice.BootloaderVersion.Revision;
                     // A version with only major and minor set reports -1 for build and revision,
                     // which would be written as-is. Only the case of all four at -1 is mapped to
                     // zero.
@@ -1513,10 +1496,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // assign values
             if (oCfg1Block != null && oCfg1Block.Name.Equals("Zallevia Config 1") && oCfg1Block.Data != null && oCfg1Block.Data.Length >= 296)
             {
-                MemoryStream oStream = null;
-                BinaryWriter oWriter = null;
-                oStream = new MemoryStream(oCfg1Block.Data, 0, oCfg1Block.Data.Length);
-                oWriter = new BinaryWriter(oStream);
+                MemoryStream oStream = new MemoryStream(oCfg1Block.Data, 0, oCfg1Block.Data.Length);
+                BinaryWriter oWriter = new BinaryWriter(oStream);
 
                 oWriter.BaseStream.Position = 0;
                 oWriter.Write(oDevice.DeviceNetwork_DataPort);
