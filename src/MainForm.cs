@@ -1351,18 +1351,18 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                     // The bootloader version is four Int32 values starting at 1024 + 580 + 2 + 255
                     // + 2 + 255 + 12 = 2130, read as major, minor, build and revision.
                     oReader.BaseStream.Position = (1024+580+2+255+2+255+12);
-                    int v1 = oReader.ReadInt32();
-                    int v2 = oReader.ReadInt32();
-                    int v3 = oReader.ReadInt32();
-                    int v4 = oReader.ReadInt32();
-                    if (v1 == -1 && v2 == -1 && v3 == -1 && v4 == -1)
+                    int iMajor = oReader.ReadInt32();
+                    int iMinor = oReader.ReadInt32();
+                    int iBuild = oReader.ReadInt32();
+                    int iRevision = oReader.ReadInt32();
+                    if (iMajor == -1 && iMinor == -1 && iBuild == -1 && iRevision == -1)
                     {
-                        v1 = 0;
-                        v2 = 0;
-                        v3 = 0;
-                        v4 = 0;
+                        iMajor = 0;
+                        iMinor = 0;
+                        iBuild = 0;
+                        iRevision = 0;
                     }
-                    oDevice.BootloaderVersion = new Version(v1, v2, v3, v4);
+                    oDevice.BootloaderVersion = new Version(iMajor, iMinor, iBuild, iRevision);
                 }
 
                 oReader.Close();
@@ -1466,27 +1466,27 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 // bootloader version
                 if (oCfg0Block.Data.Length >= (1024 + 580 + 2 + 255 + 2 + 255 + 12 + 4 * 4))
                 {
-                    int v1 = oDevice.BootloaderVersion.Major;
-                    int v2 = oDevice.BootloaderVersion.Minor;
-                    int v3 = oDevice.BootloaderVersion.Build;
-                    int v4 = oDevice.BootloaderVersion.Revision;
+                    int iMajor = oDevice.BootloaderVersion.Major;
+                    int iMinor = oDevice.BootloaderVersion.Minor;
+                    int iBuild = oDevice.BootloaderVersion.Build;
+                    int iRevision = oDevice.BootloaderVersion.Revision;
                     // A version with only major and minor set reports -1 for build and revision,
                     // which would be written as-is. Only the case of all four at -1 is mapped to
                     // zero.
-                    if (v1 == -1 && v2 == -1 && v3 == -1 && v4 == -1)
+                    if (iMajor == -1 && iMinor == -1 && iBuild == -1 && iRevision == -1)
                     {
-                        v1 = 0;
-                        v2 = 0;
-                        v3 = 0;
-                        v4 = 0;
+                        iMajor = 0;
+                        iMinor = 0;
+                        iBuild = 0;
+                        iRevision = 0;
                     }
                     // This must match the read position of 2130 above, or the version is written
                     // into a different field.
                     oWriter.BaseStream.Position = 1024+(580 + 2 + 255 + 2 + 255+12);
-                    oWriter.Write(v1);
-                    oWriter.Write(v2);
-                    oWriter.Write(v3);
-                    oWriter.Write(v4);
+                    oWriter.Write(iMajor);
+                    oWriter.Write(iMinor);
+                    oWriter.Write(iBuild);
+                    oWriter.Write(iRevision);
                 }
 
                 oWriter.Close();
