@@ -920,10 +920,10 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         {
                             System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                             System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                            System.Net.IPAddress oDeviceIpGatway = System.Net.IPAddress.Any;
+                            System.Net.IPAddress oDeviceIpGateway = System.Net.IPAddress.Any;
                             if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
-                                oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
-                            if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGatway) == false)
+                                oDeviceIpGateway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
+                            if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGateway) == false)
                             {
                                 bButtonApplyEnabled = false;
                             }
@@ -1005,12 +1005,12 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         bIsHostInTheSameNetwork = false;
                         System.Net.IPAddress oDeviceIpAddress = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Address);
                         System.Net.IPAddress oDeviceIpNetmask = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Mask);
-                        System.Net.IPAddress oDeviceIpGatway = System.Net.IPAddress.Any;
+                        System.Net.IPAddress oDeviceIpGateway = System.Net.IPAddress.Any;
                         if (oNetworkProperties.DeviceNetwork_Gateway.Length > 0)
                         {
-                            oDeviceIpGatway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
+                            oDeviceIpGateway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
                         }
-                        if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGatway) == true)
+                        if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGateway) == true)
                         {
                             bIsHostInTheSameNetwork = true;
                         }
