@@ -864,13 +864,11 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
         {
             if (bUpdateList) UpdateLstbDeviceList();
             bool bButtonApplyEnabled = false;
-            bool bButtonChangeNetworkEnabled = false;
-            bool bButtonChangeFirmwareEnabled = false;
-            bool bButtonDownloadLicenseEnabled = false;
             // With no single selection, network and firmware stay enabled so that those actions
             // can fall back to picking a device by its boot broadcast.
-            bButtonChangeFirmwareEnabled = true;
-            bButtonChangeNetworkEnabled = true;
+            bool bButtonChangeNetworkEnabled = true;
+            bool bButtonChangeFirmwareEnabled = true;
+            bool bButtonDownloadLicenseEnabled = false;
             if (m_oLstVNetworkList.SelectedItems != null && m_oLstVNetworkList.SelectedItems.Count == 1)
             {
                 ListViewItem oItem = m_oLstVNetworkList.SelectedItems[0];
