@@ -863,12 +863,12 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
         // ----------------------------------------------------------------------
         {
             if (bUpdateList) UpdateLstbDeviceList();
-            bool bButtonApplyEnabled = false;
+            bool bButtonChangePasswordEnabled = false;
             // With no single selection, network and firmware stay enabled so that those actions
             // can fall back to picking a device by its boot broadcast.
             bool bButtonChangeNetworkEnabled = true;
             bool bButtonChangeFirmwareEnabled = true;
-            bool bButtonDownloadLicenseEnabled = false;
+            bool bMnuItemOrderInfoEnabled = false;
             if (m_oLstVNetworkList.SelectedItems != null && m_oLstVNetworkList.SelectedItems.Count == 1)
             {
                 ListViewItem oItem = m_oLstVNetworkList.SelectedItems[0];
@@ -878,7 +878,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                     IDevice_NetworkProperties oNetworkProperties = (IDevice_NetworkProperties)oItem.Tag;
                     if (oNetworkProperties.IsDeviceConnectable() == false)
                     {
-                        bButtonApplyEnabled = false;
+                        bButtonChangePasswordEnabled = false;
                         bButtonChangeNetworkEnabled = false;
                         bButtonChangeFirmwareEnabled = false;
                     }
@@ -890,7 +890,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         // order-info item.
                         if (oNetworkProperties.ApplicationTypeID == 1)
                         {
-                            bButtonApplyEnabled = true;
+                            bButtonChangePasswordEnabled = true;
                             if (oNetworkProperties.DeviceUniqueID.Length > 0)
                             {
                                 bButtonChangeNetworkEnabled = true;
@@ -904,15 +904,15 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                         }
                         else
                         {
-                            bButtonApplyEnabled = false;
+                            bButtonChangePasswordEnabled = false;
                             bButtonChangeNetworkEnabled = true;
                             bButtonChangeFirmwareEnabled = true;
-                            bButtonDownloadLicenseEnabled = true;
+                            bMnuItemOrderInfoEnabled = true;
                         }
                     }
                     // more disable rules 
                     // if we can esxpect that we have no connection to network adapter to a device we set it in windows disabled
-                    if (bButtonApplyEnabled == true)
+                    if (bButtonChangePasswordEnabled == true)
                     {                                                 
                         try
                         {
@@ -923,17 +923,17 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                                 oDeviceIpGateway = System.Net.IPAddress.Parse(oNetworkProperties.DeviceNetwork_Gateway);
                             if (NetworkUtils.IsHostReachable(oDeviceIpAddress, oDeviceIpNetmask, oDeviceIpGateway) == false)
                             {
-                                bButtonApplyEnabled = false;
+                                bButtonChangePasswordEnabled = false;
                             }
                         }
                         catch
                         {
-                            bButtonApplyEnabled = false;
+                            bButtonChangePasswordEnabled = false;
                         }
                     }
                 }
             }
-            if (bButtonApplyEnabled)
+            if (bButtonChangePasswordEnabled)
                 this.m_oBtnChangePassword.Enabled = true;
             else
                 this.m_oBtnChangePassword.Enabled = false;
@@ -958,7 +958,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
                 this.m_oBtnDownloadLicense.Enabled = false;
             }
 
-            if (bButtonDownloadLicenseEnabled)
+            if (bMnuItemOrderInfoEnabled)
                 this.m_oMnuItem_OrderInfo.Enabled = true;
             else
                 this.m_oMnuItem_OrderInfo.Enabled = false;
