@@ -22,10 +22,10 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 		/// Erforderliche Designervariable.
 		/// </summary>
 		private System.ComponentModel.Container components = null;
-		private PlugInModule_StandAloneDeviceManager m_itfPlugInModule;
-		public ODlg_About(PlugInModule_StandAloneDeviceManager itfPlugInModule)
+		private PlugInModule_StandAloneDeviceManager m_oPlugInModule;
+		public ODlg_About(PlugInModule_StandAloneDeviceManager oPlugInModule)
 		{
-			m_itfPlugInModule = itfPlugInModule;
+			m_oPlugInModule = oPlugInModule;
 			// Translate must run after InitializeComponent, because it overwrites the texts the
 			// designer assigns; reversed, the designer defaults would win.
 			InitializeComponent();
@@ -36,7 +36,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 		{
 			get
 			{
-				return m_itfPlugInModule;
+				return m_oPlugInModule;
 			}
 		}
 		/// <summary>
