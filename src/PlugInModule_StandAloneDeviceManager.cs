@@ -33,7 +33,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 		/// This path is relative to RegistryBaseKey. Every registry method reads both fields on
 		/// each call, so changes through the properties apply to the next call.
 		/// </summary>
-		private String m_oRegistrySubKey = "Software\\Zallevia\\SBO-DeviceManager";
+		private String m_strRegistrySubKey = "Software\\Zallevia\\SBO-DeviceManager";
 		private RegistryKey m_oRegistryBaseKey = Registry.CurrentUser;
 		private TranslationTable m_oTranslationTable = null;
 
@@ -510,8 +510,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
         //
 		public String RegistrySubKey
 		{
-			get	{return m_oRegistrySubKey;}
-			set	{m_oRegistrySubKey = value;}
+			get	{return m_strRegistrySubKey;}
+			set	{m_strRegistrySubKey = value;}
 		}
         //------------------------------------------------------------
         // Summary:
@@ -532,7 +532,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 			RegistryKey rk = m_oRegistryBaseKey;
 			// The subkey is opened read-only, and a missing subkey is reported as null rather than
 			// created.
-			RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey);
+			RegistryKey sk1 = rk.OpenSubKey(m_strRegistrySubKey);
 
 			if (sk1 == null)		//the sub key doesn't exist
 			{
@@ -573,7 +573,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				// I have to use CreateSubKey 
 				// (create or open it if already exits), 
 				// 'cause OpenSubKey open a subKey as read-only
-				using (RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey))
+				using (RegistryKey sk1 = rk.CreateSubKey(m_strRegistrySubKey))
 				{
 					// Save the value
 					sk1.SetValue(KeyName.ToUpper(CultureInfo.InvariantCulture), Value);
@@ -602,7 +602,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				// I have to use CreateSubKey 
 				// 'cause OpenSubKey open a subKey as read-only
 				// (create or open it if already exits), 
-				using (RegistryKey sk1 = rk.CreateSubKey(m_oRegistrySubKey))
+				using (RegistryKey sk1 = rk.CreateSubKey(m_strRegistrySubKey))
 				{
 					// CreateSubKey has already created the subkey if it was missing, so this call is
 					// not read-only.
@@ -639,13 +639,13 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 				// Setting
 				RegistryKey rk = m_oRegistryBaseKey;
 				// Subkey
-				RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey);
+				RegistryKey sk1 = rk.OpenSubKey(m_strRegistrySubKey);
 
 				// If the RegistryKey exists then I delete it
 				if (sk1 != null)
 				{
 					sk1.Close();
-					rk.DeleteSubKeyTree(m_oRegistrySubKey);
+					rk.DeleteSubKeyTree(m_strRegistrySubKey);
 				}
 
 				return true;
@@ -666,7 +666,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 			try
 			{
 				RegistryKey rk = m_oRegistryBaseKey;
-				using (RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey))
+				using (RegistryKey sk1 = rk.OpenSubKey(m_strRegistrySubKey))
 				{
 					// A missing subkey reports zero rather than failing.
 					if (sk1 != null)
@@ -691,7 +691,7 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
 			try
 			{
 				RegistryKey rk = m_oRegistryBaseKey;
-				using (RegistryKey sk1 = rk.OpenSubKey(m_oRegistrySubKey))
+				using (RegistryKey sk1 = rk.OpenSubKey(m_strRegistrySubKey))
 				{
 					// A missing subkey reports zero values. Errors are traced and also give zero.
 					if (sk1 != null)
