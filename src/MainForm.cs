@@ -1388,8 +1388,8 @@ namespace Zallevia.FCT.PlugInImplementation.SBOX_M.StandAloneDeviceManager
             // open dialog form
             Device_ChangeNetworkSettings_Dlg oNetworkPropertiesChangeForm = new Device_ChangeNetworkSettings_Dlg(
                 oDevice, PlugInModule.ActiveDeviceManager);
-            // Address settings are locked in this dialog, presumably because
-            // DeviceNetwork_AddressSettings is written back exactly as read.
+            // Address settings are locked in this dialog, so DeviceNetwork_AddressSettings is
+            // written back exactly as read.
             oNetworkPropertiesChangeForm.DisableAddressSetting = true;
             // Cancelling here leaves the device unchanged, because nothing has been downloaded
             // yet.
